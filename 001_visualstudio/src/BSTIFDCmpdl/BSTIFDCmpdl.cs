@@ -6,10 +6,10 @@ using Sherpa.BSTierInterface;
 using Sherpa.DataTierInterface;
 using Sherpa.SherpaBSTier;
 
-using Welbeto.TPDBConnection;
-using Welbeto.DatabaseTypes;
-using Welbeto.WelbetoExceptions;
-using Welbeto.TPDataTier;
+using Topos.TPDBConnection;
+using Topos.DatabaseTypes;
+using Topos.ToposExceptions;
+using Topos.TPDataTier;
 
 namespace PelveVex.Data
 {
@@ -25,7 +25,7 @@ namespace PelveVex.Data
 			mRequeryEnable = true;
 		}
 
-		protected	override	Welbeto.TPDataTier.Provider	ProviderRef
+		protected	override	Topos.TPDataTier.Provider	ProviderRef
 		{
 			get
 			{

@@ -7,11 +7,11 @@ using Sherpa.BSTierInterface;
 using Sherpa.DataTierInterface;
 using Sherpa.SherpaBSTier;
 
-using Welbeto.TPDBConnection;
-using Welbeto.DatabaseTypes;
-using Welbeto.WelbetoExceptions;
-using Welbeto.TPDataTier;
-using Welbeto.Utility;
+using Topos.TPDBConnection;
+using Topos.DatabaseTypes;
+using Topos.ToposExceptions;
+using Topos.TPDataTier;
+using Topos.Utility;
 
 using PelveVex.Intf;
 
@@ -34,7 +34,7 @@ namespace PelveVex.Data
 			mAddInViewAssem = "DrariNiaISTGCMSView";
 		}
 
-		protected	override	Welbeto.TPDataTier.Provider	ProviderRef
+		protected	override	Topos.TPDataTier.Provider	ProviderRef
 		{
 			get
 			{

@@ -4,7 +4,7 @@ using System.Collections;
 
 using Sherpa.DataTierInterface;
 using Sherpa.BSTierInterface;
-using Welbeto.TPDataTier;
+using Topos.TPDataTier;
 
 namespace PelveVex.Data
 {

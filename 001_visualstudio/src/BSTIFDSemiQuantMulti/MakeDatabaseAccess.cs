@@ -4,8 +4,8 @@ using System.Data;
 using System.Data.OleDb;
 using Sherpa.BSTierInterface;
 using Sherpa.DataTierInterface;
-using Welbeto.WelbetoExceptions;
-using Welbeto.TPDataTier;
+using Topos.ToposExceptions;
+using Topos.TPDataTier;
 using System.Text;
 
 namespace PelveVex.Data

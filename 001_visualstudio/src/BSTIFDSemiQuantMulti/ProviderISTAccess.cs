@@ -1,8 +1,8 @@
 using System;
 using System.Data.OleDb;
 using Sherpa.DataTierInterface;
-using Welbeto.TPDataTier;
-using Welbeto.WelbetoExceptions;
+using Topos.TPDataTier;
+using Topos.ToposExceptions;
 namespace PelveVex.Data
 {
     public class ProviderISTAccess : ProviderAccess

@@ -7,7 +7,6 @@ using Sherpa.DataTierInterface;
 using Topos.TPDataTier;
 using Topos.ToposExceptions;
 using Topos.TPDBConnection;
-using Topos.AddInServices;
 using Topos.DatabaseTypes;
 
 namespace PelveVex.Data

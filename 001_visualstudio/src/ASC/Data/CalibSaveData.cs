@@ -4,6 +4,7 @@ using System.Data.OleDb;
 using System.Text;
 using System.Windows.Forms;
 using Sherpa.DataTierInterface;
+using Sherpa.BSTierInterface;
 using Topos.TPDataTier;
 
 namespace PelveVex.Data

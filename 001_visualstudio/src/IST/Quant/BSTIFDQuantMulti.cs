@@ -10,9 +10,7 @@ using Sherpa.DataTierInterface;
 using Topos.TPDataTier;
 using Topos.ToposExceptions;
 using Topos.TPDBConnection;
-using Topos.AddInServices;
 using Topos.DatabaseTypes;
-using Topos.ToposTypes;
 using PelveVex.Intf;
 
 

@@ -26,22 +26,22 @@ namespace PelveVex.Data
             {
                 base.Open();
 
-                Topos.TPDataTier.MakeDataTable SampleWrk, CalibWrk, CompoundWrk;
+                MakeDataTbl SampleWrk, CalibWrk, CompoundWrk;
 
                 //Create Smaple Table and Writer
                 DataTable SampleTbl = new DataTable("Samples");
                 dataSet.Tables.Add(SampleTbl);
-                SampleWrk = new Topos.TPDataTier.MakeDataTable(SampleTbl);
+                SampleWrk = new MakeDataTbl(SampleTbl);
 
                 //Create Compounds Table and Writer            
                 SampleTbl = new DataTable("Compounds");
                 dataSet.Tables.Add(SampleTbl);
-                CompoundWrk = new Topos.TPDataTier.MakeDataTable(SampleTbl); 
+                CompoundWrk = new MakeDataTbl(SampleTbl); 
 
                 //Create a Calibration Standards Table and Writer
                 SampleTbl = new DataTable("CalibStandards");
                 dataSet.Tables.Add(SampleTbl);
-                CalibWrk = new Topos.TPDataTier.MakeDataTable(SampleTbl);  
+                CalibWrk = new MakeDataTbl(SampleTbl);  
 
                 // Setting Data for Sample
                 SampleWrk.AddCol("SplID", "System.Int32", false);

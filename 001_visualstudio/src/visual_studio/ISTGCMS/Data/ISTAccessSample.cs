@@ -7,7 +7,6 @@ using Sherpa.DataTierInterface;							//For DataTier components
 using Sherpa.BSTierInterface;							//For BSTier components
 
 using Topos.TPDataTier;
-using Sherpa.Data.MSAccess;								//For MSAccess Data
 
 namespace PelveVex.Data
 {

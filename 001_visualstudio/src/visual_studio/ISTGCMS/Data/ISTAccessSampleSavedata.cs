@@ -5,8 +5,6 @@ using System.Text;
 using Sherpa.DataTierInterface;							//For DataTier components
 using Sherpa.BSTierInterface;							//For BSTier components
 using Topos.TPDataTier;
-using Sherpa.Data.MSAccess;								//For MSAccess Data
-using Sherpa.PresLib;
 
 namespace PelveVex.Data
 {

@@ -2,17 +2,12 @@ using System;
 using System.Text;
 using System.Data;
 using System.Data.OleDb;
-using Infragistics.Win.UltraWinTabControl;
 
-using Topos.ToposTypes;
 using Topos.Utility;
-using Topos.Utility.DataFile;
 using Topos.TPDataTier;
 
 using Sherpa.DataTierInterface;							//For DataTier components
 using Sherpa.BSTierInterface;							//For BSTier components
-using Sherpa.Data.MSAccess;								//For MSAccess Data
-using Sherpa.AnaLib;
 
 namespace PelveVex.Data
 {

@@ -8,12 +8,9 @@ using Sherpa.BSTierInterface;
 using Sherpa.DataTierInterface;
 using Topos.DatabaseTypes;
 using Topos.ToposExceptions;
-using Topos.ToposTypes;
 using Topos.TPDataTier;
-using Topos.TPDataTier.MSAccessOLEDB;
 using Topos.TPDBConnection;
 using Topos.Utility;
-using Topos.Utility.DataFile;
 
 
 namespace PelveVex.Data

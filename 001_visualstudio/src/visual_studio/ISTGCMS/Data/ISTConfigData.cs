@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Sherpa.DataTierInterface;
 using Sherpa.BSTierInterface;
-using Topos.ToposTypes;
 using Topos.Utility;
 using System.IO;
 

@@ -1,6 +1,4 @@
-using Topos.ToposTypes;
 using Topos.TPDataTier;
-using Topos.Utility.DataFile;
 using Sherpa.DataTierInterface;
 
 namespace PelveVex.Data

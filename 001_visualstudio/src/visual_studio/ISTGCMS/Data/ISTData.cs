@@ -4,19 +4,11 @@ using System.Data.OleDb;
 using System.Collections;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinGrid;
-using Infragistics.Win.UltraWinTabControl;
 using Topos.ToposExceptions;
-using Topos.ToposTypes;
 using Topos.Utility;
-using Topos.Utility.Driver;
-using Topos.Utility.DataFile;
-using Topos.Utility.ExcelBook;
-using Sherpa.Pres_Src;
 using Sherpa.DataTierInterface;
 using Sherpa.BSTierInterface;
-using Sherpa.PresLib;
 using Topos.TPDataTier;
-using Sherpa.Data.MSAccess;
 
 namespace PelveVex.Data
 {

@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Sherpa.SherpaBSTier;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+	/// <summary>Drives the host stand-in's steps as a user would, answering the add-in's dialogs.</summary>
+	public static class TestHost
+	{
+		public static string Data(string name)
+		{
+			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
+		}
+
+		/// <summary>Shows a dialog, lets fill set its controls once shown, then presses its OK (default) button.</summary>
+		public static DialogResult Accept(object dialog, Action<Form> fill)
+		{
+			Form form = (Form)dialog;
+			form.Shown += (sender, e) =>
+			{
+				fill(form);
+				((Button)form.AcceptButton).PerformClick();
+			};
+			return form.ShowDialog();
+		}
+
+		public static T Find<T>(Form form, int index = 0) where T : Control
+		{
+			return form.Controls.OfType<T>().ElementAt(index);
+		}
+
+		public static void ChooseFiles(Form form, bool merge, params string[] names)
+		{
+			ListBox files = Find<ListBox>(form);
+			files.ClearSelected();
+			foreach (string name in names)
+				files.SetSelected(files.Items.IndexOf(name), true);
+			Find<CheckBox>(form).Checked = merge;
+		}
+
+		public static Host.HostSession Open(string dataType, string connection, Action<Form> fill)
+		{
+			Host.HostSession session = new Host.HostSession(dataType, connection);
+			session.SessionBSTier.TestConnection();
+			Assert.True(session.Setup(null, null, setup => Accept(setup, fill)));
+			session.Acquire();
+			return session;
+		}
+	}
+}
