@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Mono.Data.Sqlite;
 using Sherpa.SherpaBSTier;
 using Xunit;
 
@@ -12,6 +13,28 @@ namespace Tests
 	/// <summary>Drives the host stand-in's steps as a user would, answering the add-in's dialogs.</summary>
 	public static class TestHost
 	{
+		public const string Database = @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=C:\Welbeto Technologies\Data\DrariNia IST GC MS\ISTDeconv.mdb";
+
+		/// <summary>Points the Jet stand-in's drive C: at a new folder holding the add-in's database (made from its schema, or empty).</summary>
+		public static string NewDatabase(bool withSchema)
+		{
+			string root = Path.Combine(Path.GetTempPath(), "jet-" + Guid.NewGuid().ToString("N"));
+			string dir = Path.Combine(root, "C", "Welbeto Technologies", "Data", "DrariNia IST GC MS");
+			Directory.CreateDirectory(dir);
+			string file = Path.Combine(dir, "ISTDeconv.mdb");
+			File.WriteAllBytes(file, new byte[0]);
+			if (withSchema)
+			{
+				using (SqliteConnection connection = new SqliteConnection("Data Source=" + file))
+				{
+					connection.Open();
+					new SqliteCommand(File.ReadAllText(Data("../ISTDeconv.sql")), connection).ExecuteNonQuery();
+				}
+			}
+			Environment.SetEnvironmentVariable("JET_DRIVE_ROOT", root);
+			return file;
+		}
+
 		public static string Data(string name)
 		{
 			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);

@@ -244,7 +244,7 @@ namespace System.Data.OleDb
 		private static Type JetType(string declared, Type fieldType)
 		{
 			declared = (declared ?? "").ToUpperInvariant();
-			if (declared.StartsWith("INT") || declared.StartsWith("COUNTER") || declared.StartsWith("LONG") || fieldType == typeof(long))
+			if (declared.StartsWith("INT") || declared.StartsWith("COUNTER") || declared.StartsWith("LONG"))
 				return typeof(int);
 			if (declared.StartsWith("SINGLE") || declared.StartsWith("REAL"))
 				return typeof(float);
@@ -254,7 +254,7 @@ namespace System.Data.OleDb
 				return typeof(DateTime);
 			if (declared.StartsWith("TEXT") || declared.StartsWith("CHAR") || declared.StartsWith("VARCHAR") || declared.StartsWith("MEMO"))
 				return typeof(string);
-			return fieldType;
+			return fieldType == typeof(long) ? typeof(int) : fieldType;
 		}
 
 		public void Dispose() { }
