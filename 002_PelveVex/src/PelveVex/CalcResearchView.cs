@@ -206,8 +206,11 @@ namespace PelveVex.View
                 dataInit == ViewDataState.DataAdded )
             {
                 base.InitializeView(dataSet, dataInit);
-                tbBtnSave.Enabled = !(mIBSTierIST.IsSaved());
-                tbBtnSetIS.Enabled = tbBtnSave.Enabled;
+                if (mIBSTierIST != null)
+                {
+                    tbBtnSave.Enabled = !(mIBSTierIST.IsSaved());
+                    tbBtnSetIS.Enabled = tbBtnSave.Enabled;
+                }
             }
         }
 
