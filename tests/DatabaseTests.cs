@@ -65,12 +65,7 @@ namespace Tests
 			fileSamples.Rows[1]["InternalStdConc"] = 10.0;
 			SaveFileSession(file);
 
-			DataSet ds = Open("Semi Quant DB", Database, form =>
-			{
-				Find<TextBox>(form, 0).Text = "akim";
-				Find<Button>(form, 0).PerformClick();
-				Find<ListBox>(form).SetSelected(0, true);
-			}).SessionData;
+			DataSet ds = Open("Semi Quant DB", Database, form => ChooseBrowsed(form, "akim")).SessionData;
 
 			DataRow sample = ds.Tables["Samples"].Rows.Cast<DataRow>().Single();
 			Assert.Equal("semi2", sample["SampleName"]);

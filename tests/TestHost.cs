@@ -66,6 +66,16 @@ namespace Tests
 			Find<CheckBox>(form).Checked = merge;
 		}
 
+		/// <summary>Sets a database browser's operators, browses, and chooses every sample listed.</summary>
+		public static void ChooseBrowsed(Form form, string operators)
+		{
+			Find<TextBox>(form, 0).Text = operators;
+			Find<Button>(form, 0).PerformClick();
+			ListBox samples = Find<ListBox>(form);
+			for (int i = 0; i < samples.Items.Count; i++)
+				samples.SetSelected(i, true);
+		}
+
 		public static Host.HostSession Open(string dataType, string connection, Action<Form> fill)
 		{
 			Host.HostSession session = new Host.HostSession(dataType, connection);

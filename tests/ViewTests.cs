@@ -118,12 +118,7 @@ namespace Tests
 			Assert.False(FindAll<ToolBar>(view).Buttons[0].Enabled);
 			view.Close();
 
-			DataSet ds = Open("Semi Quant DB", Database, form =>
-			{
-				Find<TextBox>(form, 0).Text = "akim";
-				Find<Button>(form, 0).PerformClick();
-				Find<ListBox>(form).SetSelected(0, true);
-			}).SessionData;
+			DataSet ds = Open("Semi Quant DB", Database, form => ChooseBrowsed(form, "akim")).SessionData;
 			DataRow sample = ds.Tables["Samples"].Rows.Cast<DataRow>().Single();
 			Assert.Equal("Spiked water", sample["SampleName"]);
 			Assert.Equal("IS check", sample["Comment"]);
@@ -139,12 +134,7 @@ namespace Tests
 			Click(view, "Save to DB...");
 			view.Close();
 
-			DataSet ds = Open("Quant DB", Database, form =>
-			{
-				Find<Button>(form, 0).PerformClick();
-				Find<ListBox>(form).SetSelected(0, true);
-				Find<ListBox>(form).SetSelected(1, true);
-			}).SessionData;
+			DataSet ds = Open("Quant DB", Database, form => ChooseBrowsed(form, "")).SessionData;
 			Assert.Equal(new object[] {"Sample A", "Sample B"}, ds.Tables["Samples"].Rows.Cast<DataRow>().Select(row => row["SampleName"]));
 			Assert.Equal(5, ds.Tables["Compounds"].Rows.Count);
 			Assert.Equal(5, ds.Tables["CalibStandards"].Rows.Count);
