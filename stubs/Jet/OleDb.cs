@@ -4,7 +4,7 @@
 // (Mono.Data.Sqlite); an "Excel 8.0" one is read with ExcelDataReader (see JetExcel.cs). It behaves as
 // Jet does for what the add-in relies on: parameters are positional (? and @Name alike) and converted to
 // their OleDbType, SELECT @@IDENTITY gives the last AutoNumber, whole numbers come back as Int32 and
-// Single as Single. A drive path such as C:\dir\file.mdb is read from $JET_DRIVE_ROOT/C/dir/file.mdb.
+// Single as Single; a text parameter carries at most Size characters. A drive path such as C:\dir\file.mdb is read from $JET_DRIVE_ROOT/C/dir/file.mdb.
 using System.Collections;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -102,6 +102,7 @@ namespace System.Data.OleDb
 		{
 			ParameterName = name;
 			OleDbType = type;
+			Size = size;
 			SourceColumn = sourceColumn;
 			SourceVersion = sourceVersion;
 			Value = value;
@@ -109,6 +110,7 @@ namespace System.Data.OleDb
 
 		public string ParameterName { get; set; }
 		public object Value { get; set; }
+		public int Size { get; set; }
 		public string SourceColumn { get; set; }
 		public DataRowVersion SourceVersion { get; set; }
 
@@ -125,7 +127,9 @@ namespace System.Data.OleDb
 				return DBNull.Value;
 			if (!mTyped)
 				return value is DateTime ? JetValue(value, OleDbType.Date) : value;
-			return JetValue(value, mType);
+			object jetValue = JetValue(value, mType);
+			string text = jetValue as string;
+			return mType == OleDbType.VarWChar && Size > 0 && text.Length > Size ? text.Substring(0, Size) : jetValue;
 		}
 
 		private static object JetValue(object value, OleDbType type)
