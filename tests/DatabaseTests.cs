@@ -95,10 +95,16 @@ namespace Tests
 			Assert.Equal(SampleBrowserParam.CompoundSortType.Compound, param.CompoundSort);
 			Assert.Equal("Styrene", reopened.Acquire().Tables["Compounds"].Rows[0]["Compound"]);
 
-			using (Stream stream = File.Create(query))
-				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, new System.Text.StringBuilder("x"));
-			BSTierException ex = Assert.Throws<BSTierException>(() => reopened.SessionBSTier.ReadSetupParams(File.OpenRead(query)));
-			Assert.Equal("Failed reading Query Parameters", ex.Message);
+			foreach (object foreign in new object[] {new System.Text.StringBuilder("x"), System.Collections.Generic.EqualityComparer<System.Text.StringBuilder>.Default})
+			foreach (string dataType in new[] {"Quant DB", "Semi Quant DB"})
+			{
+				MemoryStream stream = new MemoryStream();
+				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, foreign);
+				stream.Position = 0;
+				BSTierException ex = Assert.Throws<BSTierException>(() => new Host.HostSession(dataType, Database).SessionBSTier.ReadSetupParams(stream));
+				Assert.Equal("Failed reading Query Parameters", ex.Message);
+				Assert.IsType<System.Runtime.Serialization.SerializationException>(ex.InnerException);
+			}
 		}
 
 		[Fact]

@@ -87,6 +87,7 @@ namespace PelveVex.Data
 			try
 			{
 				System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+				formatter.Binder = new BSTQuantDB.QueryParamsBinder();
 
                 smplBrws = (SampleBrowserParam)formatter.Deserialize(stream);
 				if (smplBrws != null)

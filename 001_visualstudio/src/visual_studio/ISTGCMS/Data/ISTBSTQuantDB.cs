@@ -213,7 +213,7 @@ namespace PelveVex.Data
 		/// <summary>
 		/// Restricts stored query parameters to this program's own types and basic framework types.
 		/// </summary>
-		private sealed class QueryParamsBinder : System.Runtime.Serialization.SerializationBinder
+		internal sealed class QueryParamsBinder : System.Runtime.Serialization.SerializationBinder
 		{
 			public override Type BindToType(string assemblyName, string typeName)
 			{
@@ -228,7 +228,7 @@ namespace PelveVex.Data
 						return ownAssembly.GetType(typeName, true);
 				}
 
-				bool coreType = simpleName == "mscorlib" && typeName.IndexOf("Delegate") < 0 &&
+				bool coreType = simpleName == "mscorlib" && typeName.IndexOf("Delegate") < 0 && typeName.IndexOf('`') < 0 &&
 					(typeName.StartsWith("System.Collections.") || 
 					(typeName.StartsWith("System.") && typeName.IndexOf('.', 7) < 0));
 
