@@ -160,6 +160,12 @@ namespace Tests
 			props.Position = 0;
 			Assert.Equal("My calculation view", views.GetView(props, info, session).Prop.Name);
 
+			props = new MemoryStream();
+			new BinaryFormatter().Serialize(props, new System.Text.StringBuilder("x"));
+			props.Position = 0;
+			ViewException refused = Assert.Throws<ViewException>(() => views.GetView(props, info, session));
+			Assert.IsType<System.Runtime.Serialization.SerializationException>(refused.InnerException);
+
 			info.ViewTypeName = "ChartView";
 			AddInException ex = Assert.Throws<AddInException>(() => views.GetView(null, info, session));
 			Assert.Equal("View Type 'ChartView' could not be found in Add In 'LorleZa' ", ex.Message);

@@ -40,6 +40,7 @@ namespace PelveVex.View
 		{
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = 
                 new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter(); 
+            bf.Binder = new ViewPropBinder();
            
             SherpaView view = null;
 
@@ -100,6 +101,20 @@ namespace PelveVex.View
             ViewInfo[] views = new ViewInfo[1];
             views[0] = new ViewInfo("LorleZa", "ResearchView", "CalcResearchView", viewName, null, false);
             return views;
+        }
+
+        /// <summary>
+        /// Restricts stored view properties to the host's view property types.
+        /// </summary>
+        private sealed class ViewPropBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = typeof(SherpaViewProp).Assembly.GetType(typeName);
+                if (type == null || !typeof(SherpaViewProp).IsAssignableFrom(type))
+                    throw new System.Runtime.Serialization.SerializationException("Unexpected type in View Properties: " + typeName);
+                return type;
+            }
         }
     }
 
