@@ -1,6 +1,8 @@
 using System;
 using System.Data;
+using System.Linq;
 using PelveVex.Data;
+using Topos.DatabaseTypes;
 using Topos.TPDataTier;
 using Xunit;
 using static Tests.TestHost;
@@ -12,8 +14,9 @@ namespace Tests
 		[Fact]
 		public void TwoQuantFilesOpenAsTwoSamplesWithCompoundsAndStandards()
 		{
-			DataSet ds = Open("Quant File", Data("quant*.csv"),
-				form => ChooseFiles(form, false, "quant1.csv", "quant2.csv")).SessionData;
+			Host.HostSession session = Open("Quant File", Data("quant*.csv"),
+				form => ChooseFiles(form, false, "quant1.csv", "quant2.csv"));
+			DataSet ds = session.SessionData;
 
 			DataTable samples = ds.Tables["Samples"];
 			Assert.Equal(2, samples.Rows.Count);
@@ -32,6 +35,9 @@ namespace Tests
 			Assert.Equal(2, standards.Length);
 			Assert.Equal("10", standards[1]["CalibRepConc"]);
 			Assert.Equal("cal10.d", standards[1]["CalibFile"]);
+
+			session.SessionBSTier.Acquire(AcquisitionType.Requery);
+			Assert.All(samples.Rows.Cast<DataRow>(), row => Assert.Equal("Quant", row["CalibType"]));
 		}
 
 		[Fact]

@@ -162,7 +162,8 @@ namespace PelveVex.Data
                 if (dataSet.Tables.Contains("Samples"))
                 {
                     tableSample = dataSet.Tables["Samples"];
-                    tableSample.Columns.Add("CalibType", typeof(string));
+                    if (!tableSample.Columns.Contains("CalibType"))
+                        tableSample.Columns.Add("CalibType", typeof(string));
                     int iColCalibType = tableSample.Columns.IndexOf("CalibType");
                     if (iColCalibType != -1)
                     {
@@ -173,7 +174,7 @@ namespace PelveVex.Data
                     }
 
                     // being more flexable here, if tables are missing better not to add relations
-                    if (dataSet.Tables.Contains("CalibStandards"))
+                    if (dataSet.Tables.Contains("CalibStandards") && !dataSet.Relations.Contains("SplCalib"))
                     {
                         DataTable tableCalibStandards = dataSet.Tables["CalibStandards"];
                         AddRelation(dataSet, "Samples", "SplID", "CalibStandards", "SplID", "SplCalib", false);
@@ -184,7 +185,7 @@ namespace PelveVex.Data
                     }
 
                     // being more flexable here, if tables are missing better not to add relations
-                    if (dataSet.Tables.Contains("Compounds"))
+                    if (dataSet.Tables.Contains("Compounds") && !dataSet.Relations.Contains("SplComp"))
                     {
                         DataTable tableCompounds = dataSet.Tables["Compounds"];
                         AddRelation(dataSet, "Samples", "SplID", "Compounds", "SplID", "SplComp", false);
