@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.IO;
 using System.Linq;
 using Topos.ToposExceptions;
 using Xunit;
@@ -51,6 +52,22 @@ namespace Tests
 			Assert.Equal("Failed getting Session Data", ex.Message);
 			Assert.Equal("File parsing error", ex.InnerException.Message);
 			Assert.StartsWith("No Excel Data Acquired for Filename", ex.InnerException.InnerException.Message);
+
+			string renamed = Path.Combine(Path.GetTempPath(), "report.xls");
+			File.Copy(Data("semi1.xls"), renamed, true);
+			ex = Assert.Throws<BSTierException>(() => Open("SemiQuant File", renamed, form => ChooseFiles(form, false, "report.xls")));
+			Assert.Equal("Failed getting Session Data", ex.Message);
+			Assert.Equal("Unable to read Excel Data for Filename - " + renamed, ex.InnerException.Message);
+		}
+
+		[Fact]
+		public void AWorkbookWithoutRetentionTimesGivesItsCompoundsAndNotTheTotalBelowThem()
+		{
+			DataSet ds = Open("SemiQuant File", Data("semi3.xls"), form => ChooseFiles(form, false, "semi3.xls")).SessionData;
+
+			DataRow[] compounds = ds.Tables["Samples"].Rows[0].GetChildRows("SplComp");
+			Assert.Equal(new object[] {"Toluene", "Ethylbenzene", "Toluene-d8"}, compounds.Select(row => row["Compound"]));
+			Assert.Equal(DBNull.Value, compounds[0]["RetTime"]);
 		}
 	}
 }

@@ -194,12 +194,13 @@ namespace PelveVex.Data
 							{
 								rowcnt++;
 								mProviderExcel.GetData(workSheetName,
-									"$A2:L"+rowcnt+3, null);
+									"$A2:L"+(rowcnt+3), null);
 								mProviderExcel.GetSessionData(dataSet, mISetupParams);
 								setupParam.MergeSamples = keepMerge;
 							}
 						}
 					}
+					setupParam.MergeSamples = keepMerge;
 				}
 				else
 				{

@@ -108,11 +108,13 @@ namespace PelveVex.Data
 
                 iCount = (int)cmd.ExecuteScalar();
             }
-            catch (OleDbException)
+            catch (OleDbException e)
             {
+                throw new Topos.TPDataTier.DataTierException("Unable to read Excel Data for Filename - " + mfile, e);
             }
-            catch (SystemException )
+            catch (SystemException e)
             {
+                throw new Topos.TPDataTier.DataTierException("Unable to read Excel Data for Filename - " + mfile, e);
             }
             finally
             {
@@ -149,11 +151,13 @@ namespace PelveVex.Data
                 }
 
             }
-            catch (OleDbException)
+            catch (OleDbException e)
             {
+                throw new Topos.TPDataTier.DataTierException("Unable to read Excel Data for Filename - " + mfile, e);
             }
-            catch (SystemException )
+            catch (SystemException e)
             {
+                throw new Topos.TPDataTier.DataTierException("Unable to read Excel Data for Filename - " + mfile, e);
             }
             finally
             {

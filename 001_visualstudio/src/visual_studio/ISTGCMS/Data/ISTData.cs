@@ -135,7 +135,7 @@ namespace PelveVex.Data
 					DataRow row = mExcelTbl.Rows[idxRow];					
 					string compound = row[compCol].ToString();
 					string area = row[areaCol].ToString();
-					string retTime = row[retTimeCol].ToString();
+					string retTime = retTimeCol == -1 ? "" : row[retTimeCol].ToString();
 
 					if (Utils.IsNumeric(retTime))
 					{
@@ -152,7 +152,8 @@ namespace PelveVex.Data
 						compStdTbl.AddData(splId.ToString());
 						compStdTbl.AddData(compound);
 						compStdTbl.AddData(area);
-						compStdTbl.AddData(retTime);
+						if (retTime != "")
+							compStdTbl.AddData(retTime);
 						compStdTbl.NewRecordEnd();
 					}
 				}
