@@ -37,6 +37,7 @@ namespace PelveVex.Data
 				+ "Data Source=C:\\Welbeto Technologies"+@"\Data"
 				+ "\\DrariNia IST GC MS\\ISTDeconv.mdb"
 								+ ";Jet OLEDB:Database Password=";
+			iGetData = new AccessSample(newConnection);
 			iGetData.RestrictConnectionErrorMsg = IsCriticalEncryption;
 			return(iGetData);
 		}
