@@ -47,6 +47,7 @@ namespace Tests
 			Assert.Equal("Sample B", sample["SampleName"]);
 			Assert.Equal(new DateTime(2026, 12, 2, 14, 40, 0), sample["AcqDate"]);
 			Assert.Equal(2, sample["SplID"]);
+			Assert.Equal(@"D:\GCMS\Data\Volatiles 2026", sample["DataDir"]);
 			DataRow[] compounds = sample.GetChildRows("SplComp");
 			Assert.Equal(new object[] {"Styrene", "Toluene"}, compounds.Select(row => row["Compound"]));
 			Assert.Equal(60300, compounds[0]["Area"]);

@@ -112,7 +112,7 @@ namespace Tests
 			{
 				dialog.SampleName = "Spiked water";
 				dialog.Operator = "akim";
-				dialog.Comment = "IS check";
+				dialog.Comment = "IS check, spiked at 10 ppm";
 			});
 			Click(view, "Save to DB...");
 			Assert.False(FindAll<ToolBar>(view).Buttons[0].Enabled);
@@ -121,8 +121,9 @@ namespace Tests
 			DataSet ds = Open("Semi Quant DB", Database, form => ChooseBrowsed(form, "akim")).SessionData;
 			DataRow sample = ds.Tables["Samples"].Rows.Cast<DataRow>().Single();
 			Assert.Equal("Spiked water", sample["SampleName"]);
-			Assert.Equal("IS check", sample["Comment"]);
+			Assert.Equal("IS check, spiked at 10 ppm", sample["Comment"]);
 			Assert.Equal(4, sample.GetChildRows("SplComp").Length);
+			Assert.Contains("Benzene, 1,3-dimethyl-", sample.GetChildRows("SplComp").Select(row => row["Compound"]));
 		}
 
 		[Fact]
@@ -137,6 +138,7 @@ namespace Tests
 			DataSet ds = Open("Quant DB", Database, form => ChooseBrowsed(form, "")).SessionData;
 			Assert.Equal(new object[] {"Sample A", "Sample B"}, ds.Tables["Samples"].Rows.Cast<DataRow>().Select(row => row["SampleName"]));
 			Assert.Equal(5, ds.Tables["Compounds"].Rows.Count);
+			Assert.Contains("Benzene, 1,3-dimethyl-", ds.Tables["Compounds"].Rows.Cast<DataRow>().Select(row => row["Compound"]));
 			Assert.Equal(5, ds.Tables["CalibStandards"].Rows.Count);
 		}
 

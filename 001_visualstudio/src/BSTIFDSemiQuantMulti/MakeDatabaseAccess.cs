@@ -57,7 +57,7 @@ namespace PelveVex.Data
 			}
 			else if(col.DataType == System.Type.GetType("System.String"))
 			{
-				colDesc = " TEXT(20) " + nulInfo;
+				colDesc = " TEXT(255) " + nulInfo;
 			}
 			else if(col.DataType == System.Type.GetType("System.DateTime"))
 			{

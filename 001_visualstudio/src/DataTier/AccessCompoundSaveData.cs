@@ -68,7 +68,7 @@ namespace PelveVex.Data
 					cmd.UpdatedRowSource = UpdateRowSource.None;
 
 					cmd.Parameters.Add (new OleDbParameter("@SplIDCurrent", OleDbType.Integer, 4, ParameterDirection.Input, true, ((System.Byte)(10)), ((System.Byte)(0)), "SplID", DataRowVersion.Current, null));
-					cmd.Parameters.Add (new OleDbParameter("@CompoundCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), "Compound", DataRowVersion.Current, null));
+					cmd.Parameters.Add (new OleDbParameter("@CompoundCurrent", OleDbType.VarWChar, 255, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), "Compound", DataRowVersion.Current, null));
 					cmd.Parameters.Add (new OleDbParameter("@AreaCurrent", OleDbType.Integer, 4, ParameterDirection.Input, true, ((System.Byte)(10)), ((System.Byte)(0)), "Area", DataRowVersion.Current, null));
 					cmd.Parameters.Add (new OleDbParameter("@RetTimeCurrent", OleDbType.Single, 4, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), "RetTime", DataRowVersion.Current, null));
 					cmd.Parameters.Add (new OleDbParameter("@ConcentrationCurrent", OleDbType.Single, 4, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), "Concentration", DataRowVersion.Current, null));

@@ -58,7 +58,7 @@ namespace PelveVex.Data
             insertCmd.CommandType = System.Data.CommandType.Text;
             insertCmd.UpdatedRowSource = System.Data.UpdateRowSource.None;
             insertCmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@SplIDCurrent", System.Data.OleDb.OleDbType.Integer, 4, System.Data.ParameterDirection.Input, true, ((byte)(10)), ((byte)(0)), "SplID", System.Data.DataRowVersion.Current, null));
-            insertCmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@CompoundCurrent", System.Data.OleDb.OleDbType.VarWChar, 20, System.Data.ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), "Compound", System.Data.DataRowVersion.Current, null));
+            insertCmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@CompoundCurrent", System.Data.OleDb.OleDbType.VarWChar, 255, System.Data.ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), "Compound", System.Data.DataRowVersion.Current, null));
             insertCmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@AreaCurrent", System.Data.OleDb.OleDbType.Integer, 4, System.Data.ParameterDirection.Input, true, ((byte)(10)), ((byte)(0)), "Area", System.Data.DataRowVersion.Current, null));
             insertCmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@RetTimeCurrent", System.Data.OleDb.OleDbType.Single, 4, System.Data.ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), "RetTime", System.Data.DataRowVersion.Current, null));
             insertCmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@PercentOfTotalAreaCurrent", System.Data.OleDb.OleDbType.Single, 4, System.Data.ParameterDirection.Input, true, ((byte)(7)), ((byte)(0)), "PercentOfTotalArea", System.Data.DataRowVersion.Current, null));

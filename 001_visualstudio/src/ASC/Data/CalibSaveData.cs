@@ -57,8 +57,8 @@ namespace PelveVex.Data
             insertCmd.CommandType = System.Data.CommandType.Text;
             insertCmd.UpdatedRowSource = System.Data.UpdateRowSource.None;
             insertCmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@SplIDCurrent", System.Data.OleDb.OleDbType.Integer, 4, System.Data.ParameterDirection.Input, true, ((byte)(10)), ((byte)(0)), "SplID", System.Data.DataRowVersion.Current, null));
-            insertCmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@CalibRepConcCurrent", System.Data.OleDb.OleDbType.VarWChar, 20, System.Data.ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), "CalibRepConc", System.Data.DataRowVersion.Current, null));
-            insertCmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@CalibFileCurrent", System.Data.OleDb.OleDbType.VarWChar, 20, System.Data.ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), "CalibFile", System.Data.DataRowVersion.Current, null));
+            insertCmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@CalibRepConcCurrent", System.Data.OleDb.OleDbType.VarWChar, 50, System.Data.ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), "CalibRepConc", System.Data.DataRowVersion.Current, null));
+            insertCmd.Parameters.Add(new System.Data.OleDb.OleDbParameter("@CalibFileCurrent", System.Data.OleDb.OleDbType.VarWChar, 255, System.Data.ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), "CalibFile", System.Data.DataRowVersion.Current, null));
 
 			OleDbDataAdapter da = new OleDbDataAdapter();
 

@@ -63,17 +63,17 @@ namespace PelveVex.Data
 					insCmd.CommandType = CommandType.Text;
 					insCmd.UpdatedRowSource = UpdateRowSource.None;
 								
-					insCmd.Parameters.Add(new OleDbParameter("@DataFileCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, 0, 0, "DataFile", DataRowVersion.Current, null));
-					insCmd.Parameters.Add(new OleDbParameter("@OperatorCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, 0, 0, "Operator", DataRowVersion.Current, null));
-					insCmd.Parameters.Add(new OleDbParameter("@DataDirCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, 0, 0, "DataDir", DataRowVersion.Current, null));
-					insCmd.Parameters.Add(new OleDbParameter("@InletTypeCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, 0, 0, "InletType", DataRowVersion.Current, null));
+					insCmd.Parameters.Add(new OleDbParameter("@DataFileCurrent", OleDbType.VarWChar, 255, ParameterDirection.Input, true, 0, 0, "DataFile", DataRowVersion.Current, null));
+					insCmd.Parameters.Add(new OleDbParameter("@OperatorCurrent", OleDbType.VarWChar, 50, ParameterDirection.Input, true, 0, 0, "Operator", DataRowVersion.Current, null));
+					insCmd.Parameters.Add(new OleDbParameter("@DataDirCurrent", OleDbType.VarWChar, 255, ParameterDirection.Input, true, 0, 0, "DataDir", DataRowVersion.Current, null));
+					insCmd.Parameters.Add(new OleDbParameter("@InletTypeCurrent", OleDbType.VarWChar, 50, ParameterDirection.Input, true, 0, 0, "InletType", DataRowVersion.Current, null));
 					insCmd.Parameters.Add(new OleDbParameter("@AcqDateCurrent", OleDbType.Date, 8, ParameterDirection.Input, true, 0, 0, "AcqDate", DataRowVersion.Current, null));
-					insCmd.Parameters.Add(new OleDbParameter("@MethodNameCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, 0, 0, "MethodName", DataRowVersion.Current, null));
+					insCmd.Parameters.Add(new OleDbParameter("@MethodNameCurrent", OleDbType.VarWChar, 255, ParameterDirection.Input, true, 0, 0, "MethodName", DataRowVersion.Current, null));
 					insCmd.Parameters.Add(new OleDbParameter("@VialNumCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, 0, 0, "VialNum", DataRowVersion.Current, null));
-					insCmd.Parameters.Add(new OleDbParameter("@SampleNameCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, 0, 0, "SampleName", DataRowVersion.Current, null));
-					insCmd.Parameters.Add(new OleDbParameter("@CommentCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, 0, 0, "Comment", DataRowVersion.Current, null));
-					insCmd.Parameters.Add(new OleDbParameter("@CalibrationCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, 0, 0, "Calibration", DataRowVersion.Current, null));
-					insCmd.Parameters.Add(new OleDbParameter("@CalibDateCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, 0, 0, "CalibDate", DataRowVersion.Current, null));
+					insCmd.Parameters.Add(new OleDbParameter("@SampleNameCurrent", OleDbType.VarWChar, 255, ParameterDirection.Input, true, 0, 0, "SampleName", DataRowVersion.Current, null));
+					insCmd.Parameters.Add(new OleDbParameter("@CommentCurrent", OleDbType.VarWChar, 255, ParameterDirection.Input, true, 0, 0, "Comment", DataRowVersion.Current, null));
+					insCmd.Parameters.Add(new OleDbParameter("@CalibrationCurrent", OleDbType.VarWChar, 255, ParameterDirection.Input, true, 0, 0, "Calibration", DataRowVersion.Current, null));
+					insCmd.Parameters.Add(new OleDbParameter("@CalibDateCurrent", OleDbType.VarWChar, 50, ParameterDirection.Input, true, 0, 0, "CalibDate", DataRowVersion.Current, null));
 					insCmd.Parameters.Add(new OleDbParameter("@CalibTypeCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, 0, 0, "CalibType", DataRowVersion.Current, null));
 
 					mAdapter.InsertCommand = insCmd;

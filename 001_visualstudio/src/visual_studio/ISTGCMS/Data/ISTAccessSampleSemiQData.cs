@@ -71,12 +71,12 @@ namespace PelveVex.Data
 					insCmd.UpdatedRowSource = UpdateRowSource.None;
 					
 					insCmd.Parameters.Add(new OleDbParameter("@AcqDateCurrent", OleDbType.Date, 8, ParameterDirection.Input, true, 0, 0, "AcqDate", DataRowVersion.Current, null));
-					insCmd.Parameters.Add(new OleDbParameter("@SampleNameCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, 0, 0, "SampleName", DataRowVersion.Current, null));
-					insCmd.Parameters.Add(new OleDbParameter("@OperatorCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, 0, 0, "Operator", DataRowVersion.Current, null));
-					insCmd.Parameters.Add(new OleDbParameter("@CommentCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, 0, 0, "Comment", DataRowVersion.Current, null));
-					insCmd.Parameters.Add(new OleDbParameter("@HighestAreaCompoundCurrent", OleDbType.VarWChar, 50, ParameterDirection.Input, true, 0, 0, "HighestAreaCompound", DataRowVersion.Current, null));
+					insCmd.Parameters.Add(new OleDbParameter("@SampleNameCurrent", OleDbType.VarWChar, 255, ParameterDirection.Input, true, 0, 0, "SampleName", DataRowVersion.Current, null));
+					insCmd.Parameters.Add(new OleDbParameter("@OperatorCurrent", OleDbType.VarWChar, 50, ParameterDirection.Input, true, 0, 0, "Operator", DataRowVersion.Current, null));
+					insCmd.Parameters.Add(new OleDbParameter("@CommentCurrent", OleDbType.VarWChar, 255, ParameterDirection.Input, true, 0, 0, "Comment", DataRowVersion.Current, null));
+					insCmd.Parameters.Add(new OleDbParameter("@HighestAreaCompoundCurrent", OleDbType.VarWChar, 255, ParameterDirection.Input, true, 0, 0, "HighestAreaCompound", DataRowVersion.Current, null));
 					insCmd.Parameters.Add(new OleDbParameter("@HighestAreaCurrent", OleDbType.Integer, 4, ParameterDirection.Input, true, 10, 0, "HighestArea", DataRowVersion.Current, null));
-					insCmd.Parameters.Add(new OleDbParameter("@InternalStdCompoundCurrent", OleDbType.VarWChar, 50, ParameterDirection.Input, true, 0, 0, "InternalStdCompound", DataRowVersion.Current, null));
+					insCmd.Parameters.Add(new OleDbParameter("@InternalStdCompoundCurrent", OleDbType.VarWChar, 255, ParameterDirection.Input, true, 0, 0, "InternalStdCompound", DataRowVersion.Current, null));
 					insCmd.Parameters.Add(new OleDbParameter("@InternalStdConcCurrent", OleDbType.Single, 4, ParameterDirection.Input, true, 7, 0, "InternalStdConc", DataRowVersion.Current, null));
 					insCmd.Parameters.Add(new OleDbParameter("@CalibTypeCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, 0, 0, "CalibType", DataRowVersion.Current, null));
 					
