@@ -145,6 +145,9 @@ namespace Tests
 				BSTierException ex = Assert.Throws<BSTierException>(() => new Host.HostSession(dataType, Database).SessionBSTier.TestConnection());
 				Assert.StartsWith("Unable to open database - C:\\Welbeto Technologies", ex.Message);
 			}
+
+			Host.HostSession quant = Open("Quant File", Data("quant*.csv"), form => ChooseFiles(form, false, "quant1.csv"));
+			Assert.Equal("Failure saving data to database", Assert.Throws<BSTierException>(() => SaveFileSession(quant)).Message);
 		}
 	}
 }

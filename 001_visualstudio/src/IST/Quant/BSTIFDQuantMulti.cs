@@ -289,11 +289,13 @@ namespace PelveVex.Data
                 iGetData.GetSessionData(mDataSet, null);
 
                 mDataSet.AcceptChanges();
+
+                mIsSaved = true;
             }
 
-            catch (DataTierException)
+            catch (DataTierException ex)
             {
-                // suppress save failures
+                throw new BSTierException("Failure saving data to database", ex);
             }
         }
 
