@@ -41,7 +41,7 @@ namespace PelveVex.Data
 		private int		mDaysSelected;
 		private int		mWeeksSelected;
 		private string mManualWhereList;
-		private int mVersion = 1;
+		private int mVersion = 2;
 		private bool mGetCompoundData = true;
 		private bool mGetCalibData = true;
 
@@ -80,6 +80,11 @@ namespace PelveVex.Data
 			mDateSelectType = info.GetString("DateSelectType");
             mDaysSelected = info.GetInt32("DaysSelected");
             mWeeksSelected = info.GetInt32("WeeksSelected");
+			if (mSerialVersion > 1)
+			{
+				mCalibType = (CalibrationType)info.GetInt32("CalibType");
+				mManualWhereList = info.GetString("ManualWhereList");
+			}
 
 			if (mDateSelectType == "TodaySelect")
 			{
@@ -128,6 +133,8 @@ namespace PelveVex.Data
 			info.AddValue("DateSelectType", mDateSelectType);
 			info.AddValue("DaysSelected", mDaysSelected);
 			info.AddValue("WeeksSelected", mWeeksSelected);
+			info.AddValue("CalibType", (int)mCalibType);
+			info.AddValue("ManualWhereList", mManualWhereList);
 		}
 
 
