@@ -523,6 +523,7 @@ namespace PelveVex.View
                         dataTable.Rows[0]["AcqDate"] = DateTime.Now;
                         SaveToDatabase();
                     }
+                    dlg.Dispose();
                 }
                 else
                 {
@@ -583,6 +584,7 @@ namespace PelveVex.View
                     }
                     base.SessionDataChanged(); 
                 }  
+                dlg.Dispose();
             }
         }
     }
