@@ -4,7 +4,8 @@
 // (Mono.Data.Sqlite); an "Excel 8.0" one is read with ExcelDataReader (see JetExcel.cs). It behaves as
 // Jet does for what the add-in relies on: parameters are positional (? and @Name alike) and converted to
 // their OleDbType, SELECT @@IDENTITY gives the last AutoNumber, whole numbers come back as Int32 and
-// Single as Single; a text parameter carries at most Size characters. A drive path such as C:\dir\file.mdb is read from $JET_DRIVE_ROOT/C/dir/file.mdb.
+// Single as Single; a text parameter carries at most Size characters. A drive path such as
+// C:\dir\file.mdb is read from $JET_DRIVE_ROOT/C/dir/file.mdb.
 using System.Collections;
 using System.Collections.Generic;
 using System.Data.Common;
