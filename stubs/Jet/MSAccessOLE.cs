@@ -1,6 +1,6 @@
 // Stand-in for the host framework's MS Access data-tier classes (Topos.TPDataTier: MSAccessOLE,
 // ProviderAccess, GenPurposeAccess). Their signatures carry OleDb types, so this file is compiled into
-// the add-in's assembly beside the OLE DB stand-in (RECIPE.md).
+// the add-in's assembly beside the OLE DB stand-in.
 using System;
 using System.Data;
 using System.Data.OleDb;
