@@ -58,15 +58,15 @@ namespace PelveVex.Data
 		{
 			DataSet		dataSet;
 
-			if(mAcquisitionType == AcquisitionType.ACQ_NEW || 
-				mAcquisitionType == AcquisitionType.ACQ_SUBNEW)
+			if(mAcquisitionType == AcquisitionType.AcquireNew || 
+				mAcquisitionType == AcquisitionType.Append)
 			{
 				dataSet = new DataSet();
 				mIGetDataAnalyzer = mProviderIST.GetIFDCmpdFile();
 			}
 			else if(
-				(mAcquisitionType == AcquisitionType.ACQ_PENDINGADD ||
-				mAcquisitionType == AcquisitionType.ACQ_PENDINGRETRIEVETOADD) &&
+				(mAcquisitionType == AcquisitionType.Requery ||
+				mAcquisitionType == AcquisitionType.Thaw) &&
 				mDataSet != null)
 			{
 				dataSet = mDataSet;
@@ -117,7 +117,7 @@ namespace PelveVex.Data
 			ProviderType []	retProvider;
 
 			retProvider = new ProviderType[1];
-			retProvider[0] = ProviderType.MSACCESS;
+			retProvider[0] = ProviderType.Db;
 
 			return (retProvider);
 		}

@@ -146,14 +146,14 @@ namespace PelveVex.Data
 		{
 			DataSet		dataSet;
 
-			if(mAcquisitionType == AcquisitionType.ACQ_NEW ||
-				mAcquisitionType == AcquisitionType.ACQ_SUBNEW)
+			if(mAcquisitionType == AcquisitionType.AcquireNew ||
+				mAcquisitionType == AcquisitionType.Append)
 			{
 				dataSet = new DataSet();
 			}
 			else if(
-				(mAcquisitionType == AcquisitionType.ACQ_PENDINGADD ||
-				mAcquisitionType == AcquisitionType.ACQ_PENDINGRETRIEVETOADD) &&
+				(mAcquisitionType == AcquisitionType.Requery ||
+				mAcquisitionType == AcquisitionType.Thaw) &&
 				mDataSet != null)
 			{
 				dataSet = mDataSet;
@@ -275,7 +275,7 @@ namespace PelveVex.Data
 			ProviderType []	retProvider;
 
 			retProvider = new ProviderType[1];
-			retProvider[0] = ProviderType.MSACCESS;
+			retProvider[0] = ProviderType.Db;
 
 			return (retProvider);
 		}

@@ -104,13 +104,13 @@ namespace PelveVex.Data
 		{	
 			DataSet dataSet;
 
-			if (mAcquisitionType == AcquisitionType.NEW ||
-				mAcquisitionType == AcquisitionType.APPEND )
+			if (mAcquisitionType == AcquisitionType.AcquireNew ||
+				mAcquisitionType == AcquisitionType.Append )
 			{
 				dataSet = new DataSet();
 			}
-			else if(mAcquisitionType == AcquisitionType.EDIT ||
-					mAcquisitionType == AcquisitionType.REFRESH)
+			else if(mAcquisitionType == AcquisitionType.Thaw ||
+					mAcquisitionType == AcquisitionType.Requery)
 			{
 				if (mDataSet != null)
 				{
@@ -188,7 +188,7 @@ namespace PelveVex.Data
 		{
 			ProviderType [] arrProviderList = new ProviderType [1];
 			
-			arrProviderList[0] = ProviderType.FILE;
+			arrProviderList[0] = ProviderType.File;
 			
 			return arrProviderList;
 		}

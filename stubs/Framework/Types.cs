@@ -1,5 +1,5 @@
 // Stand-in for small parts of the host framework (Topos): exceptions, the connection, the provider and
-// acquisition types (under every name the add-in's files use), and numeric utilities.
+// acquisition types, and numeric utilities.
 using System;
 using System.Globalization;
 
@@ -25,16 +25,16 @@ namespace Topos.DatabaseTypes
 {
 	public enum ProviderType
 	{
-		File = 0, FILE = 0,
-		Db = 1, MSACCESS = 1
+		File = 0,
+		Db = 1
 	}
 
 	public enum AcquisitionType
 	{
-		AcquireNew = 0, ACQ_NEW = 0, NEW = 0,
-		Append = 1, ACQ_SUBNEW = 1, APPEND = 1,
-		Requery = 2, ACQ_PENDINGADD = 2, REFRESH = 2,
-		Thaw = 3, ACQ_PENDINGRETRIEVETOADD = 3, EDIT = 3
+		AcquireNew = 0,
+		Append = 1,
+		Requery = 2,
+		Thaw = 3
 	}
 }
 
