@@ -25,23 +25,23 @@ namespace PelveVex.Data
         private void GetSessionDataManual(DataSet dataSet, SampleBrowserParam smplBrwParam)
         {
             int indx, sampIdCnt;
-            StringBuilder wherClause = new StringBuilder();
-            wherClause.Append("WHERE S.SplID IN (");
+            StringBuilder whereClause = new StringBuilder();
+            whereClause.Append("WHERE S.SplID IN (");
 
             sampIdCnt = smplBrwParam.SampleIDs.Count;
             if (sampIdCnt > 0)
             {
-                wherClause.Append("?");
+                whereClause.Append("?");
 
                 for (indx = 1; indx < sampIdCnt; indx++)
                 {
-                    wherClause.Append(",");
-                    wherClause.Append("?");
+                    whereClause.Append(",");
+                    whereClause.Append("?");
                 }
             }
 
-            wherClause.Append(")");
-            string myWhere = wherClause.ToString();
+            whereClause.Append(")");
+            string myWhere = whereClause.ToString();
 
             StringBuilder qryComm;
 

@@ -24,7 +24,7 @@ namespace PelveVex.Data
 
 		#region OleDbDataAdapter update handling ----------------------------
 
-		private new void HandleRowUpdated(object sender, OleDbRowUpdatedEventArgs e)
+		private void HandleRowUpdated(object sender, OleDbRowUpdatedEventArgs e)
 		{
 			if (e.Status == UpdateStatus.Continue  &&  e.StatementType == StatementType.Insert)
 			{

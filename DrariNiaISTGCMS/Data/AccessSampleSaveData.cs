@@ -48,7 +48,7 @@ namespace PelveVex.Data
 			StringBuilder strBuild;
 			OleDbCommand insCmd;
 			
-			OleDbDataAdapter mAdapter = new OleDbDataAdapter();
+			OleDbDataAdapter adapter = new OleDbDataAdapter();
 			insCmd = new OleDbCommand();
 
 			try
@@ -76,17 +76,17 @@ namespace PelveVex.Data
 					insCmd.Parameters.Add(new OleDbParameter("@CalibDateCurrent", OleDbType.VarWChar, 50, ParameterDirection.Input, true, 0, 0, "CalibDate", DataRowVersion.Current, null));
 					insCmd.Parameters.Add(new OleDbParameter("@CalibTypeCurrent", OleDbType.VarWChar, 20, ParameterDirection.Input, true, 0, 0, "CalibType", DataRowVersion.Current, null));
 
-					mAdapter.InsertCommand = insCmd;
+					adapter.InsertCommand = insCmd;
 
 					if (dataSet.Tables.Contains(TableName))
 					{	
 						mCmdRefresh = new OleDbCommand("SELECT @@IDENTITY", this.Connection);
 
-						mAdapter.RowUpdated += new OleDbRowUpdatedEventHandler(HandleRowUpdated);
+						adapter.RowUpdated += new OleDbRowUpdatedEventHandler(HandleRowUpdated);
 
-						UpdateTableRows(mAdapter, dataSet.Tables[TableName]);
+						UpdateTableRows(adapter, dataSet.Tables[TableName]);
 						
-						mAdapter.RowUpdated -= new OleDbRowUpdatedEventHandler(HandleRowUpdated);
+						adapter.RowUpdated -= new OleDbRowUpdatedEventHandler(HandleRowUpdated);
 					}
 				}
 			} 

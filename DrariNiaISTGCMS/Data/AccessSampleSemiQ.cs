@@ -98,7 +98,7 @@ namespace PelveVex.Data
             {
                 for (int i = 0; i < smplBrParam.UserList.Count; i++)
                 {
-                    selectCommand.Parameters.AddWithValue("@Operator" + i, Convert.ToString((object)smplBrParam.UserList[i]));
+                    selectCommand.Parameters.AddWithValue("@Operator" + i, Convert.ToString(smplBrParam.UserList[i]));
                 }
             }
 			try

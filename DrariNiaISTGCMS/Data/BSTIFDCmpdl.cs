@@ -129,12 +129,12 @@ namespace PelveVex.Data
 
 		public override void TestConnection()
 		{
-			IGenPurpose		iGenPuropse;
+			IGenPurpose		iGenPurpose;
 
-			iGenPuropse = mProviderIST.GetGenPurpose();
+			iGenPurpose = mProviderIST.GetGenPurpose();
 			try
 			{
-				iGenPuropse.TestConnection();
+				iGenPurpose.TestConnection();
 			}
 			catch(DataTierException e)
 			{

@@ -170,7 +170,7 @@ namespace PelveVex.Data
 				int				nFiles = setupParam.FileList.Count;
 				if(nFiles > 0)
 				{
-					IFDQuantExcel		mProviderExcel = null;
+					IFDQuantExcel		providerExcel = null;
 					string				workSheetName;
 					int					rowcnt;
 
@@ -180,22 +180,22 @@ namespace PelveVex.Data
 					{
 						if(File.Exists(file)) // if file exists
 						{
-							if(mProviderExcel == null)
+							if(providerExcel == null)
 							{
-								mProviderExcel = new IFDQuantExcel(file);
+								providerExcel = new IFDQuantExcel(file);
 							}
 							else
-								mProviderExcel.Filename = file;
+								providerExcel.Filename = file;
 
 							workSheetName = Path.GetFileNameWithoutExtension(file);
-							rowcnt = mProviderExcel.GetRowCount(workSheetName, "$B2:B400");
+							rowcnt = providerExcel.GetRowCount(workSheetName, "$B2:B400");
 
 							if (rowcnt > 1)
 							{
 								rowcnt++;
-								mProviderExcel.GetData(workSheetName,
+								providerExcel.GetData(workSheetName,
 									"$A2:L"+(rowcnt+3), null);
-								mProviderExcel.GetSessionData(dataSet, mISetupParams);
+								providerExcel.GetSessionData(dataSet, mISetupParams);
 								setupParam.MergeSamples = keepMerge;
 							}
 						}
@@ -287,12 +287,12 @@ namespace PelveVex.Data
 
 		public override void TestConnection()
 		{
-			IGenPurpose		iGenPuropse;
+			IGenPurpose		iGenPurpose;
 
-			iGenPuropse = mProviderIST.GetGenPurpose();
+			iGenPurpose = mProviderIST.GetGenPurpose();
 			try
 			{
-				iGenPuropse.TestConnection();
+				iGenPurpose.TestConnection();
 			}
 			catch(DataTierException e)
 			{

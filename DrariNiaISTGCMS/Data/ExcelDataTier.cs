@@ -30,7 +30,7 @@ namespace PelveVex.Data
         //    mfile = primary, controls setting of these
 
         protected string mfile = null;
-        protected string mWorkbook = null;
+        protected string mWorksheet = null;
         protected DataTable mExcelTbl = null;
         protected string mProvider = "Microsoft.Jet.OLEDB.4.0";
         protected string mDataSource = "Data Source=";
@@ -73,7 +73,7 @@ namespace PelveVex.Data
 
 
 
-        public DataTable ExelTbl
+        public DataTable ExcelTbl
         {
             get { return (mExcelTbl); }
         }
@@ -95,7 +95,7 @@ namespace PelveVex.Data
             }
         }
 
-        public int GetRowCount(string workbook, string range)
+        public int GetRowCount(string worksheet, string range)
         {
             int iCount = 0;
 
@@ -103,7 +103,7 @@ namespace PelveVex.Data
             {
                 mConnection.Open();
 
-                string strSQLGetData = "SELECT COUNT(*) FROM [" + workbook + range + "] Where Type IS NOT NULL";
+                string strSQLGetData = "SELECT COUNT(*) FROM [" + worksheet + range + "] Where Type IS NOT NULL";
                 OleDbCommand cmd = new OleDbCommand(strSQLGetData, mConnection);
 
                 iCount = (int)cmd.ExecuteScalar();
@@ -124,14 +124,14 @@ namespace PelveVex.Data
             return iCount;
         }
 
-        public void GetData(string workbook, string range, DataTable dt)
+        public void GetData(string worksheet, string range, DataTable dt)
         {
-            mWorkbook = workbook;
+            mWorksheet = worksheet;
             try
             {
                 mConnection.Open();
 
-                string strSQLGetData = "SELECT * FROM [" + workbook + range + "]";
+                string strSQLGetData = "SELECT * FROM [" + worksheet + range + "]";
 
                 OleDbDataAdapter da = new OleDbDataAdapter(strSQLGetData, mConnection);
 

@@ -115,7 +115,7 @@ namespace PelveVex.Data
                         // Read and store calibration standards
                         if (base.LineNum == 6)
                         {
-                            System.Collections.ArrayList calibFiles =
+                            System.Collections.ArrayList calibRepConcs =
                                 new System.Collections.ArrayList();
 
                             base.Tokenize(",");
@@ -123,7 +123,7 @@ namespace PelveVex.Data
 
                             while (!base.IsEndOfLine)
                             {
-                                calibFiles.Add(token);
+                                calibRepConcs.Add(token);
                                 token = base.GetToken();
                             }
 
@@ -131,13 +131,13 @@ namespace PelveVex.Data
                             base.Tokenize(",");
                             token = base.GetToken();
 
-                            for (int i = 0; !base.IsEndOfLine && i < calibFiles.Count; i++)
+                            for (int i = 0; !base.IsEndOfLine && i < calibRepConcs.Count; i++)
                             {
                                 if (token != null)
                                 {
                                     CalibWrk.NewRecord();
                                     CalibWrk.AddData(splId.ToString());
-                                    CalibWrk.AddData(calibFiles[i].ToString());
+                                    CalibWrk.AddData(calibRepConcs[i].ToString());
 
                                     if (token != null)
                                     {

@@ -107,7 +107,7 @@ namespace PelveVex.Data
 				{
 					smplStdTbl.NewRecord();
 					smplStdTbl.SkipCol();
-					smplStdTbl.AddData(mWorkbook);
+					smplStdTbl.AddData(mWorksheet);
 					smplStdTbl.AddData(DateTime.Now.ToString());
 					smplStdTbl.NewRecordEnd();
 				}

@@ -21,7 +21,7 @@ namespace PelveVex.Data
 
 		public	void	GetSessionData(DataSet dataSet, ISetupParams setupParam)
 		{
-			string				castValue;
+			string				line;
 			string				token;
 			MakeDataTbl			mdtSmpls;
 			MakeDataTbl			mdtCompounds;
@@ -89,7 +89,7 @@ namespace PelveVex.Data
 				mdtCompounds.AddCol("Concentration", "System.Double", true);
 
 				base.SkipLine();
-				castValue = base.GetLine();
+				line = base.GetLine();
 				base.Tokenize(",");
 
 				if(mergeSamples == false)
@@ -113,7 +113,7 @@ namespace PelveVex.Data
 					}
 					else
 					{
-						castValue = base.GetLine();
+						line = base.GetLine();
 						base.Tokenize(",");
 					}
 				}
@@ -130,11 +130,11 @@ namespace PelveVex.Data
 
 				while(!base.IsEndOfFile)
 				{
-					castValue = base.GetLine();
+					line = base.GetLine();
 
-					if(castValue != "")
+					if(line != "")
 					{
-						if(castValue.StartsWith("[Results") == true)
+						if(line.StartsWith("[Results") == true)
 						{
 							break;
 						}
@@ -169,7 +169,7 @@ namespace PelveVex.Data
 									calibStdArray.Add(token);
 									token = base.GetToken();
 								}
-								castValue = base.GetLine();
+								line = base.GetLine();
 								base.Tokenize(",");
 								token = base.GetToken();
 
@@ -196,7 +196,7 @@ namespace PelveVex.Data
 				}
 
 
-                castValue = base.GetLine();
+                line = base.GetLine();
 
 				while(!base.IsEndOfFile)
 				{		
@@ -231,7 +231,7 @@ namespace PelveVex.Data
 						}
 						mdtCompounds.NewRecordEnd();
 
-						castValue = base.GetLine();
+						line = base.GetLine();
 				}
 			}
 

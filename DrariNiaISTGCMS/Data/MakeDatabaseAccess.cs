@@ -12,16 +12,16 @@ namespace PelveVex.Data
 {
 	public class MakeDatabaseAccess : MSAccessOLE, IGetData
 	{	
-		Hashtable	mValidName;
+		Hashtable	mReservedNames;
 		
 		public	MakeDatabaseAccess(OleDbConnection connection) : base(connection)
 		{
 			TableName = "Samples";
 			PrimaryKey = "SplID";
-			mValidName = new Hashtable();
-			mValidName.Add("Time", "void");
-			mValidName.Add("Type", "void");
-			mValidName.Add("NOTE", "void");
+			mReservedNames = new Hashtable();
+			mReservedNames.Add("Time", "void");
+			mReservedNames.Add("Type", "void");
+			mReservedNames.Add("NOTE", "void");
 		}
 
 		private	string	CheckColName(string colName)
@@ -30,8 +30,8 @@ namespace PelveVex.Data
 			{
 				throw new DataTierException("Space was found in field name - " + colName);
 			}
-			string	tbl = (string)mValidName[colName];
-			if(tbl != null)
+			string	reserved = (string)mReservedNames[colName];
+			if(reserved != null)
 			{
 				throw new DataTierException("Reserved Access field name - " + colName);
 			}

@@ -67,7 +67,7 @@ namespace PelveVex.Data
 
 		private SampleBrowserParam (SerializationInfo info, StreamingContext ctxt): base (info, ctxt)
 		{
-			int mSerialVersion = (int)info.GetValue("SampleBrowserVersion", typeof(int));
+			int serialVersion = (int)info.GetValue("SampleBrowserVersion", typeof(int));
 
 			mUserNames = new ArrayList ();
 			mMethodNames = new ArrayList ();
@@ -80,7 +80,7 @@ namespace PelveVex.Data
 			mDateSelectType = info.GetString("DateSelectType");
             mDaysSelected = info.GetInt32("DaysSelected");
             mWeeksSelected = info.GetInt32("WeeksSelected");
-			if (mSerialVersion > 1)
+			if (serialVersion > 1)
 			{
 				mCalibType = (CalibrationType)info.GetInt32("CalibType");
 				mManualWhereList = info.GetString("ManualWhereList");

@@ -535,12 +535,12 @@ namespace PelveVex.View
             }
             else if ((string)e.Button.Tag == "ISTSetIS")
             {
-                bool b = false;
+                bool noCompoundSelected = false;
                 if (Grid.Selected.Rows.Count == 0)
-                    b =true;
+                    noCompoundSelected = true;
                 else if (Grid.Selected.Rows[0].Band.ToString() != "SplComp")
-                    b = true;
-                if (b)
+                    noCompoundSelected = true;
+                if (noCompoundSelected)
                 {                                                         
                     MessageBox.Show("Please select a compound.", "", MessageBoxButtons.OK, MessageBoxIcon.Warning);                    
                     return;
