@@ -34,9 +34,8 @@ namespace PelveVex.Data
 			newConnection = new OleDbConnection();
 			newConnection.ConnectionString = 
 				"Provider=Microsoft.Jet.OLEDB.4.0;"
-				+ "Data Source=C:\\Welbeto Technologies"+@"\Data"
-				+ "\\DrariNia IST GC MS\\ISTDeconv.mdb"
-								+ ";Jet OLEDB:Database Password=";
+				+ "Data Source=C:\\Welbeto Technologies\\Data\\DrariNia IST GC MS\\ISTDeconv.mdb"
+				+ ";Jet OLEDB:Database Password=";
 			iGetData = new AccessSample(newConnection);
 			iGetData.RestrictConnectionErrorMsg = IsCriticalEncryption;
 			return(iGetData);
@@ -49,9 +48,8 @@ namespace PelveVex.Data
 			newConnection = new OleDbConnection();
 			newConnection.ConnectionString = 
 				"Provider=Microsoft.Jet.OLEDB.4.0;"
-				+ "Data Source=C:\\Welbeto Technologies"+@"\Data"
-				+ "\\DrariNia IST GC MS\\ISTDeconv.mdb"
-								+ ";Jet OLEDB:Database Password=";
+				+ "Data Source=C:\\Welbeto Technologies\\Data\\DrariNia IST GC MS\\ISTDeconv.mdb"
+				+ ";Jet OLEDB:Database Password=";
 			iGetData = new AccessSampleSaveData(newConnection);
 			iGetData.RestrictConnectionErrorMsg = IsCriticalEncryption;
 			return(iGetData);
@@ -64,9 +62,8 @@ namespace PelveVex.Data
 			newConnection = new OleDbConnection();
 			newConnection.ConnectionString = 
 				"Provider=Microsoft.Jet.OLEDB.4.0;"
-				+ "Data Source=C:\\Welbeto Technologies"+@"\Data"
-				+ "\\DrariNia IST GC MS\\ISTDeconv.mdb"
-								+ ";Jet OLEDB:Database Password=";
+				+ "Data Source=C:\\Welbeto Technologies\\Data\\DrariNia IST GC MS\\ISTDeconv.mdb"
+				+ ";Jet OLEDB:Database Password=";
 			iGetData = new AccessSampleSaveSemiQData(newConnection);
 			iGetData.RestrictConnectionErrorMsg = IsCriticalEncryption;
 			return(iGetData);
@@ -79,9 +76,8 @@ namespace PelveVex.Data
 			newConnection = new OleDbConnection();
 			newConnection.ConnectionString = 
 				"Provider=Microsoft.Jet.OLEDB.4.0;"
-				+ "Data Source=C:\\Welbeto Technologies"+@"\Data"
-				+ "\\DrariNia IST GC MS\\ISTDeconv.mdb"
-								+ ";Jet OLEDB:Database Password=";
+				+ "Data Source=C:\\Welbeto Technologies\\Data\\DrariNia IST GC MS\\ISTDeconv.mdb"
+				+ ";Jet OLEDB:Database Password=";
 			iGetData = new AccessCompoundSaveData(newConnection);
 			iGetData.RestrictConnectionErrorMsg = IsCriticalEncryption;
 			return(iGetData);
@@ -94,9 +90,8 @@ namespace PelveVex.Data
 			newConnection = new OleDbConnection();
 			newConnection.ConnectionString = 
 				"Provider=Microsoft.Jet.OLEDB.4.0;"
-				+ "Data Source=C:\\Welbeto Technologies"+@"\Data"
-				+ "\\DrariNia IST GC MS\\ISTDeconv.mdb"
-								+ ";Jet OLEDB:Database Password=";
+				+ "Data Source=C:\\Welbeto Technologies\\Data\\DrariNia IST GC MS\\ISTDeconv.mdb"
+				+ ";Jet OLEDB:Database Password=";
 			iGetData = new AccessCompoundSaveDataSemiQ(newConnection);
 			iGetData.RestrictConnectionErrorMsg = IsCriticalEncryption;
 			return(iGetData);
@@ -109,9 +104,8 @@ namespace PelveVex.Data
 			newConnection = new OleDbConnection();
 			newConnection.ConnectionString = 
 				"Provider=Microsoft.Jet.OLEDB.4.0;"
-				+ "Data Source=C:\\Welbeto Technologies"+@"\Data"
-				+ "\\DrariNia IST GC MS\\ISTDeconv.mdb"
-								+ ";Jet OLEDB:Database Password=";
+				+ "Data Source=C:\\Welbeto Technologies\\Data\\DrariNia IST GC MS\\ISTDeconv.mdb"
+				+ ";Jet OLEDB:Database Password=";
 			iGetData = new AccessCalibSaveData(newConnection);
 			iGetData.RestrictConnectionErrorMsg = IsCriticalEncryption;
 			return(iGetData);
