@@ -86,9 +86,7 @@ namespace PelveVex.Data
 
         protected override ISetupParams EstablishSetupParams()
         {
-            SetupParams setupParams = new SetupParams();
-
-            mISetupParams = setupParams;
+            mISetupParams = new SetupParams();
 
             return (mISetupParams);
         }

@@ -130,9 +130,7 @@ namespace PelveVex.Data
 
 		protected	override	ISetupParams EstablishSetupParams()
 		{
-			SetupParams		spTmp = new SetupParams();
-
-			mISetupParams = spTmp;
+			mISetupParams = new SetupParams();
 			return (mISetupParams);
 		}
 

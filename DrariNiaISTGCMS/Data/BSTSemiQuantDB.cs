@@ -69,9 +69,7 @@ namespace PelveVex.Data
 
 		protected override ISetupParams EstablishSetupParams()
 		{
-			SampleBrowserParam sampleBrowserParam = new SampleBrowserParam();
-
-			mISetupParams = sampleBrowserParam;
+			mISetupParams = new SampleBrowserParam();
 
 			return(mISetupParams);
 		}
